@@ -279,8 +279,8 @@ public partial class TemplateGenerator : Microsoft.JScript.GlobalScope
                 jsonIndexOf.obj = Microsoft.JScript.Convert.ToObject(state.DataFile, engine);
                 isScript = isJson.EvaluateRelational(jsonIndexOf.Call(new System.Object[] { ".json" }, false, false, engine), (System.Object)(-1)) > 0;
             }
-            // A ".json" file is treated the same way: its whole text is evaluated as JScript, and
-            // the value of its last expression becomes the data.
+            // A ".json" file is read the same way, but its whole text is evaluated as one value,
+            // inside parentheses, so that an object's "{" does not open a block.
             if (isScript)
             {
                 // The file is opened using the lowercased path.
@@ -296,7 +296,9 @@ public partial class TemplateGenerator : Microsoft.JScript.GlobalScope
                 // eval runs in the current scope and can read or change locals, so the state goes
                 // out before the call and comes back after it.
                 state.SaveTo(engine);
-                System.Object value = Microsoft.JScript.Eval.JScriptEvaluate((System.Object)state.Reader.ReadToEnd(), null, engine);
+                jsonIndexOf.obj = Microsoft.JScript.Convert.ToObject(state.DataFile, engine);
+                System.Boolean isJsonFile = isJson.EvaluateRelational(jsonIndexOf.Call(new System.Object[] { ".json" }, false, false, engine), (System.Object)(-1)) > 0;
+                System.Object value = Microsoft.JScript.Eval.JScriptEvaluate((System.Object)(isJsonFile ? "(" + state.Reader.ReadToEnd() + ")" : state.Reader.ReadToEnd()), null, engine);
                 state.LoadFrom(engine);
                 Microsoft.JScript.LateBinding.SetIndexedPropertyValueStatic(target, key, value);
             }
@@ -355,9 +357,9 @@ public partial class TemplateGenerator : Microsoft.JScript.GlobalScope
     {
         Microsoft.JScript.ScriptStream.WriteLine("Trimpath Javascript Tempates used as a code generator");
         Microsoft.JScript.ScriptStream.WriteLine("Usage: jst.exe");
-        Microsoft.JScript.ScriptStream.WriteLine("  -i template_file");
+        Microsoft.JScript.ScriptStream.WriteLine("  -t template_file");
         Microsoft.JScript.ScriptStream.WriteLine("  {-d dir_spec,dir_spec,...}");
-        Microsoft.JScript.ScriptStream.WriteLine("  {-x xml_file,xml_file,...}");
+        Microsoft.JScript.ScriptStream.WriteLine("  {-i data_file,data_file,...}");
         Microsoft.JScript.ScriptStream.WriteLine("  -o out_file");
     }
     [Microsoft.JScript.JSFunctionAttribute(Microsoft.JScript.JSFunctionAttributeEnum.HasThisObject | Microsoft.JScript.JSFunctionAttributeEnum.HasEngine)]

@@ -1,10 +1,49 @@
 using System;
+using System.IO;
 using System.Runtime.CompilerServices;
 using Microsoft.JScript;
 using Microsoft.JScript.Vsa;
 using Convert = Microsoft.JScript.Convert;
 
 public partial class TemplateGenerator : GlobalScope {
+
+    public static Object MONTH_NAMES, DAY_NAMES, _includeCount, MAX_INCLUDE_COUNT, TrimPath, XmlParserFactory;
+
+    public TemplateGenerator(GlobalScope parent) : base(parent, parent.engine) {
+    }
+
+    /// <summary>
+    /// The global code: sets the global variables, then calls Run in a stack frame that holds one
+    /// slot for each field of RunState.
+    /// </summary>
+    public void aw() {
+        MONTH_NAMES = Globals.ConstructArrayLiteral(new Object[]{"January", "February", "March", "April", "May", "June", "July", "August", "September", "October", "November", "December",
+            "Jan", "Feb", "Mar", "Apr", "May", "Jun", "Jul", "Aug", "Sep", "Oct", "Nov", "Dec"});
+        DAY_NAMES = Globals.ConstructArrayLiteral(new Object[]{"Sunday", "Monday", "Tuesday", "Wednesday", "Thursday", "Friday", "Saturday",
+            "Sun", "Mon", "Tue", "Wed", "Thu", "Fri", "Sat"});
+        _includeCount = 0;
+        MAX_INCLUDE_COUNT = 100;
+        // TrimPath is npm's trimpath-template, embedded in this program. It is a CommonJS file, so it
+        // is given the module and require that it expects.
+        StreamReader reader = new StreamReader(typeof(TemplateGenerator).Assembly.GetManifestResourceStream("trimpath-template.js"));
+        TrimPath = Eval.JScriptEvaluate("(function (module, require) {\n" + reader.ReadToEnd() + "\nreturn module.exports.TrimPath;\n})({ exports: {} }, function () { return {}; })", null, engine);
+        reader.Close();
+        XmlParserFactory = typeof(XmlParser);
+        engine.PushScriptObject(new StackFrame(this, new Object[22]));
+        Run(this, engine);
+        engine.PopScriptObject();
+    }
+
+    /// <summary>
+    /// Puts "0" before a number from 0 to 9, for the two-digit fields of formatDate. Any other value
+    /// comes back as it is.
+    /// </summary>
+    [JSFunctionAttribute(JSFunctionAttributeEnum.HasThisObject | JSFunctionAttributeEnum.HasEngine)]
+    public static Object LZ(Object @this, Microsoft.JScript.Vsa.VsaEngine engine, Object x) {
+        Relational lessThan = new Relational((int)JSToken.LessThan);
+        Relational greaterThan = new Relational((int)JSToken.GreaterThan);
+        if (lessThan.EvaluateRelational(x, (Object)0) < 0 || greaterThan.EvaluateRelational(x, (Object)9) > 0) return x; else return new Plus().EvaluatePlus("0", x);
+    }
 
     /// <summary>
     /// Replaces each run of one repeated character in format with values[run], so "dd/MM" reads the
