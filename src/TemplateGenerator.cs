@@ -28,6 +28,7 @@ public partial class TemplateGenerator : GlobalScope {
         StreamReader reader = new StreamReader(typeof(TemplateGenerator).Assembly.GetManifestResourceStream("trimpath-template.js"));
         TrimPath = Eval.JScriptEvaluate("(function (module, require) {\n" + reader.ReadToEnd() + "\nreturn module.exports.TrimPath;\n})({ exports: {} }, function () { return {}; })", null, engine);
         reader.Close();
+        // new XmlParserFactory() makes a fresh XmlParser.
         XmlParserFactory = typeof(XmlParser);
         engine.PushScriptObject(new StackFrame(this, new Object[22]));
         Run(this, engine);
