@@ -274,11 +274,9 @@ public partial class TemplateGenerator : Microsoft.JScript.GlobalScope
             // ".xml" and ".js" is handled twice.
             jsIndexOf.obj = Microsoft.JScript.Convert.ToObject(state.DataFile, engine);
             System.Boolean isScript = isJs.EvaluateRelational(jsIndexOf.Call(new System.Object[] { ".js" }, false, false, engine), (System.Object)(-1)) > 0;
-            if (!isScript)
-            {
-                jsonIndexOf.obj = Microsoft.JScript.Convert.ToObject(state.DataFile, engine);
-                isScript = isJson.EvaluateRelational(jsonIndexOf.Call(new System.Object[] { ".json" }, false, false, engine), (System.Object)(-1)) > 0;
-            }
+            jsonIndexOf.obj = Microsoft.JScript.Convert.ToObject(state.DataFile, engine);
+            System.Boolean isJsonFile = isJson.EvaluateRelational(jsonIndexOf.Call(new System.Object[] { ".json" }, false, false, engine), (System.Object)(-1)) > 0;
+            isScript = isScript || isJsonFile;
             // A ".json" file is read the same way, but its whole text is evaluated as one value,
             // inside parentheses, so that an object's "{" does not open a block.
             if (isScript)
@@ -296,8 +294,6 @@ public partial class TemplateGenerator : Microsoft.JScript.GlobalScope
                 // eval runs in the current scope and can read or change locals, so the state goes
                 // out before the call and comes back after it.
                 state.SaveTo(engine);
-                jsonIndexOf.obj = Microsoft.JScript.Convert.ToObject(state.DataFile, engine);
-                System.Boolean isJsonFile = isJson.EvaluateRelational(jsonIndexOf.Call(new System.Object[] { ".json" }, false, false, engine), (System.Object)(-1)) > 0;
                 System.Object value = Microsoft.JScript.Eval.JScriptEvaluate((System.Object)(isJsonFile ? "(" + state.Reader.ReadToEnd() + ")" : state.Reader.ReadToEnd()), null, engine);
                 state.LoadFrom(engine);
                 Microsoft.JScript.LateBinding.SetIndexedPropertyValueStatic(target, key, value);
