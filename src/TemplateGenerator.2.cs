@@ -293,8 +293,10 @@ public partial class TemplateGenerator : Microsoft.JScript.GlobalScope
                 };
                 // eval runs in the current scope and can read or change locals, so the state goes
                 // out before the call and comes back after it.
+                System.String text = state.Reader.ReadToEnd();
+                state.Reader.Close();
                 state.SaveTo(engine);
-                System.Object value = Microsoft.JScript.Eval.JScriptEvaluate((System.Object)(isJsonFile ? "(" + state.Reader.ReadToEnd() + ")" : state.Reader.ReadToEnd()), null, engine);
+                System.Object value = Microsoft.JScript.Eval.JScriptEvaluate((System.Object)(isJsonFile ? "(" + text + ")" : text), null, engine);
                 state.LoadFrom(engine);
                 Microsoft.JScript.LateBinding.SetIndexedPropertyValueStatic(target, key, value);
             }
