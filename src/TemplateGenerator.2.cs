@@ -291,10 +291,10 @@ public partial class TemplateGenerator : Microsoft.JScript.GlobalScope
                 {
                     "data" + Microsoft.JScript.NumberPrototype.toString((System.Object)(state.Index + 1), (System.Object)Microsoft.JScript.Missing.Value)
                 };
-                // eval runs in the current scope and can read or change locals, so the state goes
-                // out before the call and comes back after it.
                 System.String text = state.Reader.ReadToEnd();
                 state.Reader.Close();
+                // eval runs in the current scope and can read or change locals, so the state goes
+                // out before the call and comes back after it.
                 state.SaveTo(engine);
                 System.Object value = Microsoft.JScript.Eval.JScriptEvaluate((System.Object)(isJsonFile ? "(" + text + ")" : text), null, engine);
                 state.LoadFrom(engine);
