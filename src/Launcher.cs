@@ -3,13 +3,13 @@ using Microsoft.JScript;
 
 public class Launcher {
   public static void Main(String[] args) {
-    GlobalScope s = Microsoft.JScript.Vsa.VsaEngine.CreateEngineAndGetGlobalScope(true,
+    GlobalScope globalScope = Microsoft.JScript.Vsa.VsaEngine.CreateEngineAndGetGlobalScope(true,
         new String[] {"mscorlib, Version=4.0.0.0, Culture=neutral, PublicKeyToken=b77a5c561934e089", "System, Version=4.0.0.0, Culture=neutral, PublicKeyToken=b77a5c561934e089"});
-    TemplateGenerator k = new TemplateGenerator(s);
+    TemplateGenerator generator = new TemplateGenerator(globalScope);
     // The generator is pushed as the top script object for the duration of the call and popped
     // afterwards.
-    s.engine.PushScriptObject((ScriptObject)k);
-    k.aw();
-    s.engine.PopScriptObject();
+    globalScope.engine.PushScriptObject(generator);
+    generator.GlobalCode();
+    globalScope.engine.PopScriptObject();
   }
 }

@@ -16,7 +16,7 @@ public partial class TemplateGenerator : GlobalScope {
     /// The global code: sets the global variables, then calls Run in a stack frame that holds one
     /// slot for each field of RunState.
     /// </summary>
-    public void aw() {
+    public void GlobalCode() {
         MONTH_NAMES = Globals.ConstructArrayLiteral(new Object[]{"January", "February", "March", "April", "May", "June", "July", "August", "September", "October", "November", "December",
             "Jan", "Feb", "Mar", "Apr", "May", "Jun", "Jul", "Aug", "Sep", "Oct", "Nov", "Dec"});
         DAY_NAMES = Globals.ConstructArrayLiteral(new Object[]{"Sunday", "Monday", "Tuesday", "Wednesday", "Thursday", "Friday", "Saturday",
