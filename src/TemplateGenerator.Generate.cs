@@ -41,7 +41,7 @@ public partial class TemplateGenerator : Microsoft.JScript.GlobalScope
         /// </summary>
         public void SaveTo(Microsoft.JScript.Vsa.VsaEngine engine)
         {
-            System.Object[] frame = ((Microsoft.JScript.StackFrame)(System.Object)engine.ScriptObjectStackTop()).localVars;
+            System.Object[] frame = ((Microsoft.JScript.StackFrame)engine.ScriptObjectStackTop()).localVars;
             frame[0] = Args;
             frame[1] = TemplatePath;
             frame[2] = DirectorySpecs;
@@ -49,7 +49,7 @@ public partial class TemplateGenerator : Microsoft.JScript.GlobalScope
             frame[4] = OutputPath;
             frame[5] = Data;
             // Index is held as a double because JScript numbers are doubles, so it is boxed here.
-            frame[6] = (System.Object)Index;
+            frame[6] = Index;
             frame[7] = TemplateText;
             frame[8] = PathParts;
             frame[9] = FileMask;
@@ -74,7 +74,7 @@ public partial class TemplateGenerator : Microsoft.JScript.GlobalScope
         /// </summary>
         public void LoadFrom(Microsoft.JScript.Vsa.VsaEngine engine)
         {
-            System.Object[] frame = ((Microsoft.JScript.StackFrame)(System.Object)engine.ScriptObjectStackTop()).localVars;
+            System.Object[] frame = ((Microsoft.JScript.StackFrame)engine.ScriptObjectStackTop()).localVars;
             Args = (System.String[])Microsoft.JScript.Convert.ToNativeArray(frame[0], typeof(System.String).TypeHandle);
             TemplatePath = frame[1];
             DirectorySpecs = (Microsoft.JScript.ArrayObject)Microsoft.JScript.Convert.ToObject2(frame[2], engine);
@@ -115,7 +115,7 @@ public partial class TemplateGenerator : Microsoft.JScript.GlobalScope
         }
         catch (System.Exception ex)
         {
-            state.Error = Microsoft.JScript.Try.JScriptExceptionValue((System.Object)ex, engine);
+            state.Error = Microsoft.JScript.Try.JScriptExceptionValue(ex, engine);
             Microsoft.JScript.LateBinding message = new Microsoft.JScript.LateBinding("message");
             message.obj = Microsoft.JScript.Convert.ToObject(state.Error, engine);
             Microsoft.JScript.ScriptStream.WriteLine(Microsoft.JScript.Convert.ToString(message.GetNonMissingValue(), true));
@@ -134,7 +134,7 @@ public partial class TemplateGenerator : Microsoft.JScript.GlobalScope
         state.Data = engine.GetOriginalObjectConstructor().ConstructObject();
         // Arguments are read as option and value pairs, hence the step of 2. If an option is the
         // last argument, ArgumentAt reads past the end and throws, and Run prints the message.
-        for (state.Index = 1; state.Index < ((System.Array)(System.Object)state.Args).Length; state.Index += 2)
+        for (state.Index = 1; state.Index < state.Args.Length; state.Index += 2)
         {
             System.String option = ArgumentAt(state.Args, state.Index);
             switch (option)
@@ -143,10 +143,10 @@ public partial class TemplateGenerator : Microsoft.JScript.GlobalScope
                     state.TemplatePath = ArgumentAt(state.Args, state.Index + 1);
                     break;
                 case "-d":
-                    state.DirectorySpecs = Microsoft.JScript.StringPrototype.split((System.Object)ArgumentAt(state.Args, state.Index + 1), engine, (System.Object)",", (System.Object)Microsoft.JScript.Missing.Value);
+                    state.DirectorySpecs = Microsoft.JScript.StringPrototype.split(ArgumentAt(state.Args, state.Index + 1), engine, ",", Microsoft.JScript.Missing.Value);
                     break;
                 case "-i":
-                    state.DataFiles = Microsoft.JScript.StringPrototype.split((System.Object)ArgumentAt(state.Args, state.Index + 1), engine, (System.Object)",", (System.Object)Microsoft.JScript.Missing.Value);
+                    state.DataFiles = Microsoft.JScript.StringPrototype.split(ArgumentAt(state.Args, state.Index + 1), engine, ",", Microsoft.JScript.Missing.Value);
                     break;
                 case "-o":
                     state.OutputPath = ArgumentAt(state.Args, state.Index + 1);
@@ -179,7 +179,7 @@ public partial class TemplateGenerator : Microsoft.JScript.GlobalScope
         Microsoft.JScript.Equality hasNoDot = new Microsoft.JScript.Equality((System.Int32)Microsoft.JScript.JSToken.Equal);
         // Each directory spec is split on backslashes: the last part is the file mask and the rest
         // is the directory.
-        for (state.Index = 0; moreDirectories.EvaluateRelational((System.Object)state.Index, state.DirectorySpecs.length) < 0; state.Index += 1)
+        for (state.Index = 0; moreDirectories.EvaluateRelational(state.Index, state.DirectorySpecs.length) < 0; state.Index += 1)
         {
             split.obj = Microsoft.JScript.Convert.ToObject(state.DirectorySpecs[state.Index], engine);
             state.PathParts = split.Call(new System.Object[] { "\\" }, false, false, engine);
@@ -204,7 +204,7 @@ public partial class TemplateGenerator : Microsoft.JScript.GlobalScope
             join.obj = Microsoft.JScript.Convert.ToObject(state.PathParts, engine);
             state.DirectoryPath = join.Call(new System.Object[] { "\\" }, false, false, engine);
             // A bare mask such as "*.cs" joins to "", so the current directory is used.
-            if (isEmpty.EvaluateEquality(state.DirectoryPath, (System.Object)""))
+            if (isEmpty.EvaluateEquality(state.DirectoryPath, ""))
             {
                 state.DirectoryPath = ".\\";
             }
@@ -213,7 +213,7 @@ public partial class TemplateGenerator : Microsoft.JScript.GlobalScope
             // example, "src\gen" gives directory "src\" plus "\gen" and mask "*.*".
             if (hasNoDot.EvaluateEquality(dotIndexOf.Call(new System.Object[] { "." }, false, false, engine), (System.Object)(-1)))
             {
-                state.DirectoryPath = Microsoft.JScript.Plus.DoOp((System.Object)Microsoft.JScript.Convert.ToString(state.DirectoryPath, true), (System.Object)("\\" + Microsoft.JScript.Convert.ToString(state.FileMask, true)));
+                state.DirectoryPath = Microsoft.JScript.Plus.DoOp(Microsoft.JScript.Convert.ToString(state.DirectoryPath, true), "\\" + Microsoft.JScript.Convert.ToString(state.FileMask, true));
                 state.FileMask = "*.*";
             }
             state.Directory = new System.IO.DirectoryInfo(Microsoft.JScript.Convert.ToString(state.DirectoryPath, true));
@@ -221,8 +221,8 @@ public partial class TemplateGenerator : Microsoft.JScript.GlobalScope
             // order, as FileInfo arrays.
             Microsoft.JScript.LateBinding.SetIndexedPropertyValueStatic(state.Data, new System.Object[]
                 {
-                    "files" + Microsoft.JScript.NumberPrototype.toString((System.Object)(state.Index + 1), (System.Object)Microsoft.JScript.Missing.Value)
-                }, (System.Object)state.Directory.GetFiles(Microsoft.JScript.Convert.ToString(state.FileMask, true)));
+                    "files" + Microsoft.JScript.NumberPrototype.toString(state.Index + 1, Microsoft.JScript.Missing.Value)
+                }, state.Directory.GetFiles(Microsoft.JScript.Convert.ToString(state.FileMask, true)));
         }
 
         Microsoft.JScript.Relational moreDataFiles = new Microsoft.JScript.Relational((System.Int32)Microsoft.JScript.JSToken.LessThan);
@@ -240,7 +240,7 @@ public partial class TemplateGenerator : Microsoft.JScript.GlobalScope
         Microsoft.JScript.Relational isJs = new Microsoft.JScript.Relational((System.Int32)Microsoft.JScript.JSToken.GreaterThan);
         Microsoft.JScript.LateBinding jsonIndexOf = new Microsoft.JScript.LateBinding("indexOf");
         Microsoft.JScript.Relational isJson = new Microsoft.JScript.Relational((System.Int32)Microsoft.JScript.JSToken.GreaterThan);
-        for (state.Index = 0; moreDataFiles.EvaluateRelational((System.Object)state.Index, state.DataFiles.length) < 0; state.Index += 1)
+        for (state.Index = 0; moreDataFiles.EvaluateRelational(state.Index, state.DataFiles.length) < 0; state.Index += 1)
         {
             // Matching is done on the lowercased path with a substring search, so ".XML" matches,
             // and so does ".xml" appearing anywhere in the path, not only at the end.
@@ -253,13 +253,13 @@ public partial class TemplateGenerator : Microsoft.JScript.GlobalScope
                 // External resolution is turned off.
                 state.XmlDocument = Microsoft.JScript.GlobalObject.ActiveXObject.CreateInstance(new System.Object[] { "Microsoft.XMLDOM" });
                 asyncProperty.obj = Microsoft.JScript.Convert.ToObject(state.XmlDocument, engine);
-                asyncProperty.SetValue((System.Object)false);
+                asyncProperty.SetValue(false);
                 resolveExternalsProperty.obj = Microsoft.JScript.Convert.ToObject(state.XmlDocument, engine);
-                resolveExternalsProperty.SetValue((System.Object)false);
+                resolveExternalsProperty.SetValue(false);
                 load.obj = Microsoft.JScript.Convert.ToObject(state.XmlDocument, engine);
                 load.Call(new System.Object[] { state.DataFile }, false, false, engine);
                 // A fresh parser is created for each XML file.
-                state.XmlParser = Microsoft.JScript.LateBinding.CallValue(DefaultThis(engine), (System.Object)XmlParserFactory, new System.Object[0], true, false, engine);
+                state.XmlParser = Microsoft.JScript.LateBinding.CallValue(DefaultThis(engine), XmlParserFactory, new System.Object[0], true, false, engine);
                 System.Object target = state.Data;
                 documentElement.obj = Microsoft.JScript.Convert.ToObject(state.XmlDocument, engine);
                 tagName.obj = Microsoft.JScript.Convert.ToObject(documentElement.GetNonMissingValue(), engine);
@@ -289,14 +289,14 @@ public partial class TemplateGenerator : Microsoft.JScript.GlobalScope
                 // the first entry was XML.
                 System.Object[] key = new System.Object[]
                 {
-                    "data" + Microsoft.JScript.NumberPrototype.toString((System.Object)(state.Index + 1), (System.Object)Microsoft.JScript.Missing.Value)
+                    "data" + Microsoft.JScript.NumberPrototype.toString(state.Index + 1, Microsoft.JScript.Missing.Value)
                 };
                 System.String text = state.Reader.ReadToEnd();
                 state.Reader.Close();
                 // eval runs in the current scope and can read or change locals, so the state goes
                 // out before the call and comes back after it.
                 state.SaveTo(engine);
-                System.Object value = Microsoft.JScript.Eval.JScriptEvaluate((System.Object)(isJsonFile ? "(" + text + ")" : text), null, engine);
+                System.Object value = Microsoft.JScript.Eval.JScriptEvaluate(isJsonFile ? "(" + text + ")" : text, null, engine);
                 state.LoadFrom(engine);
                 Microsoft.JScript.LateBinding.SetIndexedPropertyValueStatic(target, key, value);
             }
@@ -313,7 +313,7 @@ public partial class TemplateGenerator : Microsoft.JScript.GlobalScope
         }
         catch (System.Exception ex)
         {
-            state.ParseError = Microsoft.JScript.Try.JScriptExceptionValue((System.Object)ex, engine);
+            state.ParseError = Microsoft.JScript.Try.JScriptExceptionValue(ex, engine);
             Microsoft.JScript.LateBinding message = new Microsoft.JScript.LateBinding("message");
             message.obj = Microsoft.JScript.Convert.ToObject(state.ParseError, engine);
             Microsoft.JScript.ScriptStream.WriteLine("Error parsing template: " + Microsoft.JScript.Convert.ToString(message.GetNonMissingValue(), true));
@@ -326,7 +326,7 @@ public partial class TemplateGenerator : Microsoft.JScript.GlobalScope
         state.Output = process.Call(new System.Object[] { state.Data }, false, false, engine);
         // FileMode.Create truncates any existing file.
         state.OutputStream = System.IO.File.Open(state.OutputPath, System.IO.FileMode.Create, System.IO.FileAccess.Write);
-        state.Writer = new System.IO.StreamWriter((System.IO.Stream)state.OutputStream);
+        state.Writer = new System.IO.StreamWriter(state.OutputStream);
         state.Writer.Write(state.Output);
         state.Writer.Close();
         state.OutputStream.Close();
@@ -347,7 +347,7 @@ public partial class TemplateGenerator : Microsoft.JScript.GlobalScope
     /// </summary>
     private static System.Object DefaultThis(Microsoft.JScript.Vsa.VsaEngine engine)
     {
-        return ((Microsoft.JScript.IActivationObject)(System.Object)engine.ScriptObjectStackTop()).GetDefaultThisObject();
+        return ((Microsoft.JScript.IActivationObject)engine.ScriptObjectStackTop()).GetDefaultThisObject();
     }
 
     [Microsoft.JScript.JSFunctionAttribute(Microsoft.JScript.JSFunctionAttributeEnum.HasThisObject | Microsoft.JScript.JSFunctionAttributeEnum.HasEngine)]
@@ -409,7 +409,7 @@ public partial class TemplateGenerator : Microsoft.JScript.GlobalScope
             end = closingIndexOf.Call(new System.Object[]
                 {
                     "\"",
-                    closingStart.EvaluatePlus(start, (System.Object)includeTag.Length)
+                    closingStart.EvaluatePlus(start, includeTag.Length)
                 }, false, false, engine);
             // Adding 1 to the closing quote's index makes the directive substring include that
             // quote. This gives the exact text to replace.
@@ -428,18 +428,18 @@ public partial class TemplateGenerator : Microsoft.JScript.GlobalScope
                 // which is "a.t".
                 includePath = pathSubstring.Call(new System.Object[]
                     {
-                        pathStart.EvaluatePlus(start, (System.Object)includeTag.Length),
+                        pathStart.EvaluatePlus(start, includeTag.Length),
                         end
                     }, false, false, engine);
                 directiveSubstring.obj = Microsoft.JScript.Convert.ToObject(templateText, engine);
                 directive = directiveSubstring.Call(new System.Object[]
                     {
                         start,
-                        directiveEnd.EvaluatePlus(end, (System.Object)quoteLength)
+                        directiveEnd.EvaluatePlus(end, quoteLength)
                     }, false, false, engine);
                 // The path is resolved relative to the process's working directory, not the
                 // including file.
-                includedText = processIncludes(((Microsoft.JScript.IActivationObject)(System.Object)engine.ScriptObjectStackTop()).GetDefaultThisObject(), engine, getTemplate(((Microsoft.JScript.IActivationObject)(System.Object)engine.ScriptObjectStackTop()).GetDefaultThisObject(), engine, includePath));
+                includedText = processIncludes(DefaultThis(engine), engine, getTemplate(DefaultThis(engine), engine, includePath));
                 replace.obj = Microsoft.JScript.Convert.ToObject(templateText, engine);
                 // A string pattern makes replace change only the first occurrence of this
                 // directive text.
@@ -457,7 +457,7 @@ public partial class TemplateGenerator : Microsoft.JScript.GlobalScope
                         start
                     }, false, false, engine);
             }
-            else throw Microsoft.JScript.Throw.JScriptThrow((System.Object)"Include is missing closing quote");
+            else throw Microsoft.JScript.Throw.JScriptThrow("Include is missing closing quote");
         }
         return templateText;
     }
