@@ -140,14 +140,14 @@ public partial class TemplateGenerator : GlobalScope {
         Plus plus = new Plus();
         // Each pass consumes at least one character, because the inner loop always accepts the
         // character at position itself.
-        while (lessThan.EvaluateRelational((Object)position, formatLength.GetNonMissingValue()) < 0) {
-            currentChar = charAt.Call(new Object[]{(Object)position}, false, false, engine);
+        while (lessThan.EvaluateRelational(position, formatLength.GetNonMissingValue()) < 0) {
+            currentChar = charAt.Call(new Object[]{position}, false, false, engine);
             token = "";
             // Past the end, charAt gives "", which never equals the current character, so a run
             // stops at the end of format.
-            while (equal.EvaluateEquality(charAt.Call(new Object[]{(Object)position}, false, false, engine), currentChar)
-                && lessThan.EvaluateRelational((Object)position, formatLength.GetNonMissingValue()) < 0) {
-                token = plus.EvaluatePlus(token, charAt.Call(new Object[]{(Object)position}, false, false, engine));
+            while (equal.EvaluateEquality(charAt.Call(new Object[]{position}, false, false, engine), currentChar)
+                && lessThan.EvaluateRelational(position, formatLength.GetNonMissingValue()) < 0) {
+                token = plus.EvaluatePlus(token, charAt.Call(new Object[]{position}, false, false, engine));
                 position++;
             }
             // Loose equality treats undefined like null, so a token that is not a key of values is
@@ -167,7 +167,7 @@ public partial class TemplateGenerator : GlobalScope {
         Relational lessThanOrEqual = new Relational((int)JSToken.LessThanEqual);
         Relational greaterThan = new Relational((int)JSToken.GreaterThan);
         if (lessThanOrEqual.EvaluateRelational(n, (Object)0) <= 0) return ""; else if (greaterThan.EvaluateRelational(n, (Object)GlobalObject.String.Invoke(s).Length) > 0) return s; else {
-            return StringPrototype.substring((Object)GlobalObject.String.Invoke(s), (double)0, n);
+            return StringPrototype.substring(GlobalObject.String.Invoke(s), 0, n);
         }
     }
 
@@ -184,7 +184,7 @@ public partial class TemplateGenerator : GlobalScope {
             length = GlobalObject.String.Invoke(s).Length;
             // substring swaps its bounds when start exceeds end, so (length, length - n) takes the
             // tail: "abcde" with n 2 gives "de".
-            return StringPrototype.substring((Object)GlobalObject.String.Invoke(s), length, minus.EvaluateNumericBinary((Object)length, n));
+            return StringPrototype.substring(GlobalObject.String.Invoke(s), length, minus.EvaluateNumericBinary(length, n));
         }
     }
 
@@ -198,7 +198,7 @@ public partial class TemplateGenerator : GlobalScope {
         LateBinding join = new LateBinding("join");
         ArrayObject array = GlobalObject.Array.CreateInstance(new Object[]{plus.EvaluatePlus(n, (Object)1)});
         join.obj = array;
-        return LateBinding.CallValue((Object)array, join.GetNonMissingValue(), new Object[]{s}, false, false, engine);
+        return LateBinding.CallValue(array, join.GetNonMissingValue(), new Object[]{s}, false, false, engine);
     }
 
     [JSFunctionAttribute(JSFunctionAttributeEnum.HasThisObject | JSFunctionAttributeEnum.HasEngine)]

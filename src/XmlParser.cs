@@ -32,14 +32,14 @@ public class XmlParser {
 
         attributes.obj = Convert.ToObject(element, engine);
         length.obj = item.obj = attributes.GetNonMissingValue();
-        for (double i = 0; lessThan.EvaluateRelational((Object)i, length.GetNonMissingValue()) < 0; i++) {
-            nodeName.obj = nodeValue.obj = item.Call(new Object[]{(Object)i}, false, false, engine);
+        for (double i = 0; lessThan.EvaluateRelational(i, length.GetNonMissingValue()) < 0; i++) {
+            nodeName.obj = nodeValue.obj = item.Call(new Object[]{i}, false, false, engine);
             LateBinding.SetIndexedPropertyValueStatic(result, new Object[]{nodeName.GetNonMissingValue()}, Convert.ToString(nodeValue.GetNonMissingValue(), true));
         }
         childNodes.obj = Convert.ToObject(element, engine);
         length.obj = item.obj = childNodes.GetNonMissingValue();
-        for (double i = 0; lessThan.EvaluateRelational((Object)i, length.GetNonMissingValue()) < 0; i++) {
-            Object child = item.Call(new Object[]{(Object)i}, false, false, engine);
+        for (double i = 0; lessThan.EvaluateRelational(i, length.GetNonMissingValue()) < 0; i++) {
+            Object child = item.Call(new Object[]{i}, false, false, engine);
             nodeType.obj = tagName.obj = child;
             // Only element nodes (type 1) are kept; text and comments are left out.
             if (!equal.EvaluateEquality(nodeType.GetNonMissingValue(), (Object)1)) continue;
