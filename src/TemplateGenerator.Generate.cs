@@ -187,20 +187,18 @@ public partial class TemplateGenerator : Microsoft.JScript.GlobalScope
             // frame.
             state.SaveTo(engine);
             System.Object thisObject = DefaultThis(engine);
-            System.Object parts = state.PathParts;
             System.Object[] lastIndex = new System.Object[1];
             partsLength.obj = Microsoft.JScript.Convert.ToObject(state.PathParts, engine);
             lastIndex[0] = lastPartIndex.EvaluateNumericBinary(partsLength.GetNonMissingValue(), (System.Object)1);
-            System.Object fileMask = Microsoft.JScript.LateBinding.CallValue(thisObject, parts, lastIndex, false, true, engine);
+            System.Object fileMask = Microsoft.JScript.LateBinding.CallValue(thisObject, state.PathParts, lastIndex, false, true, engine);
             state.LoadFrom(engine);
             state.FileMask = fileMask;
-            System.Object partsToTrim = state.PathParts;
             remainingLength.obj = Microsoft.JScript.Convert.ToObject(state.PathParts, engine);
             System.Object removedIndex = removedPartIndex.EvaluateNumericBinary(remainingLength.GetNonMissingValue(), (System.Object)1);
             // Deleting the last element leaves a hole but keeps the array length, so join still
             // adds a trailing separator. For example, "src\*.cs" gives ["src","*.cs"], then "src\"
             // as the directory and "*.cs" as the mask.
-            Microsoft.JScript.LateBinding.DeleteMember(partsToTrim, Microsoft.JScript.Convert.ToString(removedIndex, true));
+            Microsoft.JScript.LateBinding.DeleteMember(state.PathParts, Microsoft.JScript.Convert.ToString(removedIndex, true));
             join.obj = Microsoft.JScript.Convert.ToObject(state.PathParts, engine);
             state.DirectoryPath = join.Call(new System.Object[] { "\\" }, false, false, engine);
             // A bare mask such as "*.cs" joins to "", so the current directory is used.
@@ -260,7 +258,6 @@ public partial class TemplateGenerator : Microsoft.JScript.GlobalScope
                 load.Call(new System.Object[] { state.DataFile }, false, false, engine);
                 // A fresh parser is created for each XML file.
                 state.XmlParser = Microsoft.JScript.LateBinding.CallValue(DefaultThis(engine), XmlParserFactory, new System.Object[0], true, false, engine);
-                System.Object target = state.Data;
                 documentElement.obj = Microsoft.JScript.Convert.ToObject(state.XmlDocument, engine);
                 tagName.obj = Microsoft.JScript.Convert.ToObject(documentElement.GetNonMissingValue(), engine);
                 // XML data is keyed by the document's root tag name, so two files with the same
@@ -268,7 +265,7 @@ public partial class TemplateGenerator : Microsoft.JScript.GlobalScope
                 System.Object[] key = new System.Object[] { tagName.GetNonMissingValue() };
                 parseDocument.obj = Microsoft.JScript.Convert.ToObject(state.XmlParser, engine);
                 rootElement.obj = Microsoft.JScript.Convert.ToObject(state.XmlDocument, engine);
-                Microsoft.JScript.LateBinding.SetIndexedPropertyValueStatic(target, key, parseDocument.Call(new System.Object[] { rootElement.GetNonMissingValue() }, false, false, engine));
+                Microsoft.JScript.LateBinding.SetIndexedPropertyValueStatic(state.Data, key, parseDocument.Call(new System.Object[] { rootElement.GetNonMissingValue() }, false, false, engine));
             }
             // The script check runs independently of the XML check, so a path containing both
             // ".xml" and ".js" is handled twice.
